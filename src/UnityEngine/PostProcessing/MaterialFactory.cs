@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.PostProcessing
+{
+    /// <summary>
+    /// Caches one material per shader name; Dispose destroys every cached material and empties the
+    /// cache, so a later Get builds fresh ones.
+    /// </summary>
+    public sealed class MaterialFactory : IDisposable 
+    {
+        Dictionary<string, Material> m_Materials;
+
+        public MaterialFactory()
+        {
+            m_Materials = new Dictionary<string, Material>();
+        }
+
+        public Material Get(string shaderName)
+        {
+            Material material;
+
+            if (!m_Materials.TryGetValue(shaderName, out material))
+            {
+                var shader = Shader.Find(shaderName);
+                // An unknown shader name throws instead of caching a null material.
+                if (shader == null)
+                    throw new ArgumentException(string.Format("Shader not found ({0})", shaderName));
+
+                // Named after the text past the last '/', e.g. "Hidden/Post FX/Bloom" gives
+                // "PostFX - Bloom"; with no '/', LastIndexOf gives -1 and the whole name is kept.
+                material = new Material(shader)
+                {
+                    name = string.Format ("PostFX - {0}", shaderName.Substring(shaderName.LastIndexOf("/") + 1)),
+                    hideFlags = HideFlags.DontSave
+                };
+
+                m_Materials.Add(shaderName, material);
+            }
+
+            return material;
+        }
+
+        public void Dispose()
+        {
+            foreach (var material in m_Materials.Values)
+                GraphicsUtils.Destroy(material);
+
+            m_Materials.Clear();
+        }
+    }
+}
