@@ -106,12 +106,11 @@ public class AIHumanThiefBrain : AIBrain
                 {
                     WaitingDuration = Random.Range(EnemySettingsManager.GetSettingValue(135), EnemySettingsManager.GetSettingValue(136));
                 }
-                // waitTimer is never reset when the state is left, so after the first wait later
-                // waits end at once unless the newly rolled duration exceeds the carried value.
                 if (waitTimer >= WaitingDuration)
                 {
                     currentState = ThiefStates.Aiming;
                     aimTimer = 0;
+                    waitTimer = 0;
                     ClosingDistance = -1;
                     WaitingDuration = -1;
                     CheckState();

@@ -50,9 +50,9 @@ public class ComboController : MonoBehaviour
                 ComboText.text = LocalizationManager.Instance.GetLocalizedText("combo_text");
             }
             ComboImage.color = Color.white;
-            // Random.Range with ints excludes the upper bound, so the last ComboSprites entry is
-            // never picked; the array needs at least one sprite.
-            ComboImage.sprite = ComboSprites[Random.Range(0, ComboSprites.Length - 1)];
+            // Random.Range with ints excludes the upper bound, so the whole length draws every
+            // ComboSprites entry; the array needs at least one sprite.
+            ComboImage.sprite = ComboSprites[Random.Range(0, ComboSprites.Length)];
             // Edge effects fire only on exact counts, so each milestone plays once per combo run;
             // counts past 25 show only the number.
             if (ComboMeter == 5)

@@ -10,10 +10,18 @@ public class DoubleSidedControls : MonoBehaviour
     
     public void SetLeftSide()
     {
-      
+        SetSide(0);
     }
 
     public void SetRightSide()
     {
+        SetSide(1);
+    }
+
+    private void SetSide(float x)
+    {
+        Joypads.anchorMin = new Vector2(x, Joypads.anchorMin.y);
+        Joypads.anchorMax = new Vector2(x, Joypads.anchorMax.y);
+        Joypads.pivot = new Vector2(x, Joypads.pivot.y);
     }
 }

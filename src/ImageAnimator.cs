@@ -38,9 +38,8 @@ public class ImageAnimator : MonoBehaviour
 
     public void Stop()
     {
-        // The string-based stop does not stop a coroutine started from an IEnumerator, and
-        // isPlaying is left unchanged.
-        StopCoroutine("HandledAnimation");
+        StopAllCoroutines();
+        isPlaying = false;
         renderer.enabled = false;
     }
 

@@ -158,6 +158,7 @@ public class SwordHealth : MonoBehaviour
 
 		GameObject.Instantiate(BloodParticlesPrefab, bladePos.position + BloodParticlesOffset, bladePos.rotation);
 
+		SlowMoManager.StartSlowMotion();
 		if (manipulator.SwordDied != null)
 		{
 			manipulator.SwordDied(manipulator.Handle.transform);

@@ -211,9 +211,8 @@ public class WavesManager : MonoBehaviour
         {
             Transform posTransform = GetFarestFreePoint(occupied);
             occupied.Add(posTransform);
-            // The max is exclusive here too, so the last prefab in InfiniteEnemiesPrefabs is never
-            // chosen.
-            GameObject swordPrefab = InfiniteEnemiesPrefabs[Random.Range(0, InfiniteEnemiesPrefabs.Length - 1)];
+            // The max is exclusive here too, so the whole length lets every prefab be chosen.
+            GameObject swordPrefab = InfiniteEnemiesPrefabs[Random.Range(0, InfiniteEnemiesPrefabs.Length)];
 
             BaseSwordManipulator enemy = Instantiate(swordPrefab, posTransform.position, Quaternion.identity).GetComponent<BaseSwordManipulator>();
             enemy.SwordDied = SwordDied;
