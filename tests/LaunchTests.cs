@@ -1,0 +1,10 @@
+using Xunit;
+
+public class LaunchTests : GameTest
+{
+    [Fact]
+    public void LaunchOpensTheMainMenu()
+    {
+        Assert.Equal("MMENU", GameScene.Manager.GetCurrentWindow());
+    }
+}
