@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -32,6 +33,9 @@ public static class GameScene
 
     private static readonly Vector2 Center = new Vector2(0.5f, 0.5f);
 
+    // The game's static fields with their first values (ResetStatics).
+    private static Dictionary<FieldInfo, object> firstValues;
+
     /// <summary>Registers both scenes and the shader names the game asks for.</summary>
     public static void Register()
     {
@@ -43,12 +47,14 @@ public static class GameScene
     }
 
     /// <summary>
-    /// A new start: resets the host (PlayerPrefs are read back from the file), registers the scenes,
-    /// loads the loading scene and runs frames until SWORDS_GAME stands and has had its Start.
+    /// A new start: resets the host (PlayerPrefs are read back from the file) and the game's static
+    /// fields (a new start is a new process), registers the scenes, loads the loading scene and runs
+    /// frames until SWORDS_GAME stands and has had its Start.
     /// </summary>
     public static void Start()
     {
         Host.Reset();
+        ResetStatics();
         Host.SetScreenSize(1920, 1080);
         Manager = null;
         Screens.Clear();
@@ -60,6 +66,36 @@ public static class GameScene
             Host.Frame();
         }
         Host.Frame();
+    }
+
+    /// <summary>
+    /// Sets every static field of the game's scripts back to its first value, read at the first start
+    /// (before any script ran).
+    /// </summary>
+    private static void ResetStatics()
+    {
+        if (firstValues == null)
+        {
+            firstValues = new Dictionary<FieldInfo, object>();
+            foreach (var type in typeof(MainGameManager).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                    {
+                        firstValues[field] = field.GetValue(null);
+                    }
+                }
+            }
+        }
+        foreach (var pair in firstValues)
+        {
+            pair.Key.SetValue(null, pair.Value);
+        }
     }
 
     private static void BuildLoading()
@@ -608,14 +644,18 @@ public static class GameScene
         return controller;
     }
 
+    /// <summary>
+    /// 20 frames: ImageAnimator steps 10 x timeScale frames a rendered frame, so at full speed it
+    /// shows frames 1 and 11, in slow motion more of them.
+    /// </summary>
     private static ImageAnimator FrameAnimator(GameObject go, string frames)
     {
         var animator = go.AddComponent<ImageAnimator>();
-        animator.AnimationFrames = new[]
+        animator.AnimationFrames = new Sprite[20];
+        for (int i = 0; i < animator.AnimationFrames.Length; i++)
         {
-            Sprite.Placeholder(frames + "1"), Sprite.Placeholder(frames + "2"),
-            Sprite.Placeholder(frames + "3"), Sprite.Placeholder(frames + "4"),
-        };
+            animator.AnimationFrames[i] = Sprite.Placeholder(frames + (i + 1));
+        }
         return animator;
     }
 
@@ -665,6 +705,15 @@ public static class GameScene
         var prefab = Host.CreatePrefab(name);
         prefab.AddComponent<ParticleSystem>();
         prefab.AddComponent<BottomDestroyer>().AliveTime = alive;
+        return prefab;
+    }
+
+    /// <summary>A prop's break particles: the prop ends them after their duration (1 s).</summary>
+    private static GameObject BreakParticles(string name)
+    {
+        var prefab = Host.CreatePrefab(name);
+        var main = prefab.AddComponent<ParticleSystem>().main;
+        main.duration = 1;
         return prefab;
     }
 
@@ -791,7 +840,7 @@ public static class GameScene
         Draw(box, "BoxSprite");
         box.AddComponent<BoxCollider2D>();
         var breakable = box.AddComponent<BreakableObject>();
-        breakable.BreakParticlesPrefab = ParticlesPrefab("BoxBreakParticles", 1);
+        breakable.BreakParticlesPrefab = BreakParticles("BoxBreakParticles");
         breakable.Pieces = new[]
         {
             new BreakableObject.PartsPrefab { Prefab = PiecePrefab("BoxPieceLeft", "BoxPieceSprite"), Offset = new Vector3(-0.25f, 0, 0) },
@@ -804,7 +853,7 @@ public static class GameScene
         var seno = hay.AddComponent<SenoController>();
         seno.LeftHalfPrefab = PiecePrefab("HayHalfLeft", "HayHalfSprite");
         seno.RightHalfPrefab = PiecePrefab("HayHalfRight", "HayHalfSprite");
-        seno.BreakParticlesPrefab = ParticlesPrefab("HayParticles", 1);
+        seno.BreakParticlesPrefab = BreakParticles("HayParticles");
 
         var bouncer = Make("Bouncer", props, 0, 10);
         Draw(bouncer, "BouncerSprite");
