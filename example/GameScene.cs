@@ -270,8 +270,9 @@ public static class GameScene
         crossbowBrain.MoveAwayAction = moveAway;
         crossbowBrain.WaitAction = moveAround;
         crossbowBrain.AimAction = aim;
-        // The loaded arrow sits past the blade's tip, clear of the crossbow's own colliders.
-        crossbowBrain.Arrow = Draw(Make("CrossbowLoadedArrow", crossbowBlade.transform, 0, 1.6f), "ArrowSprite");
+        // The aim (AIMAim, the 2° check) turns the blade's handle end to the player and the arrow
+        // flies from there along handle to player: it sits past the handle, clear of the crossbow.
+        crossbowBrain.Arrow = Draw(Make("CrossbowLoadedArrow", crossbowBlade.transform, 0, -1.8f), "ArrowSprite");
         crossbowBrain.ArrowPrefab = arrowPrefab;
 
         var mage = EnemyPrefab("Mage", deadHead, deadBlade, deadHandle, blood, out var mageBlade);
@@ -281,8 +282,9 @@ public static class GameScene
         mageBrain.MoveFromAction = moveAway;
         mageBrain.MoveAroundAction = moveAround;
         mageBrain.SpellPrefab = spellPrefab;
-        // The spell starts past the blade's tip, clear of the mage's own blade.
-        mageBrain.SpellSpawn = Make("MageSpellSpawn", mageBlade.transform, 0, 1.8f).AddComponent<ParticleSystem>();
+        // The spell flies along handle to player: it starts just past the handle's end (on that
+        // line), clear of the mage's own blade.
+        mageBrain.SpellSpawn = Make("MageSpellSpawn", mageBlade.transform, 0, -1.5f).AddComponent<ParticleSystem>();
 
         var king = EnemyPrefab("KingAngel", deadHead, deadBlade, deadHandle, blood, out var kingBlade);
         var kingBrain = king.AddComponent<AIHumanKingAngelBOSSBrain>();

@@ -1,14 +1,25 @@
 using UnityEngine;
 
 /// <summary>
-/// The King Angel's laser: a head that enters the beam takes its Damage, which the boss sets every
-/// frame. Enemy heads are skipped, so the boss never burns its own side.
+/// The King Angel's laser: a head in the beam takes Damage per second for as long as it stays in
+/// it (the boss sweeps the beam after the player and keeps it on until the player is above it).
+/// The boss sets Damage every frame. Enemy heads are skipped, so the boss never burns its own side.
 /// </summary>
 public class BeamController : MonoBehaviour
 {
     public float Damage;
 
     private void OnTriggerEnter2D(Collider2D collider)
+    {
+        Burn(collider);
+    }
+
+    private void OnTriggerStay2D(Collider2D collider)
+    {
+        Burn(collider);
+    }
+
+    private void Burn(Collider2D collider)
     {
         if (collider.gameObject.CompareTag("EnemyHead"))
         {
@@ -18,7 +29,7 @@ public class BeamController : MonoBehaviour
         HeadController head = collider.gameObject.GetComponent<HeadController>();
         if (head != null)
         {
-            head.GetAHit(Damage, true);
+            head.GetAHit(Damage * Time.fixedDeltaTime, true);
         }
     }
 }

@@ -123,7 +123,8 @@ namespace UnityEngine
         /// <summary>
         /// Every pair of circles that overlaps now and did not at the last step gets its messages: OnTriggerEnter2D
         /// when either is a trigger (needs a non-static body on one side), else OnCollisionEnter2D (needs a dynamic
-        /// body on one side). Colliders of one body, and bodies joined by an enabled joint, never pair.
+        /// body on one side); a trigger pair that still overlaps gets OnTriggerStay2D. Colliders of one body, and
+        /// bodies joined by an enabled joint, never pair.
         /// </summary>
         private static void Contacts()
         {
@@ -141,6 +142,7 @@ namespace UnityEngine
             var joined = JoinedBodies();
             var now = new HashSet<Pair>();
             var entered = new List<(int, int)>();
+            var stayed = new List<(int, int)>();
             for (int i = 0; i < count; i++)
             {
                 for (int j = i + 1; j < count; j++)
@@ -169,6 +171,10 @@ namespace UnityEngine
                     if (!touching.Contains(pair))
                     {
                         entered.Add((i, j));
+                    }
+                    else if (trigger)
+                    {
+                        stayed.Add((i, j));
                     }
                 }
             }
@@ -200,6 +206,14 @@ namespace UnityEngine
                     var vb = bodies[j] != null ? bodies[j].velocity : Vector2.zero;
                     Send(a, bodies[i], "OnCollisionEnter2D", new Collision2D(b, a, point, vb - va));
                     Send(b, bodies[j], "OnCollisionEnter2D", new Collision2D(a, b, point, va - vb));
+                }
+            }
+            foreach (var (i, j) in stayed)
+            {
+                if (colliders[i].Takes && colliders[j].Takes)
+                {
+                    Send(colliders[i], bodies[i], "OnTriggerStay2D", colliders[j]);
+                    Send(colliders[j], bodies[j], "OnTriggerStay2D", colliders[i]);
                 }
             }
         }
