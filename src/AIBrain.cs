@@ -106,7 +106,7 @@ public abstract class AIBrain : MonoBehaviour
     {
         // Pushes the handle away from each enemy handle in range; one at the same position adds no
         // force, since a zero vector normalizes to zero.
-        var overlapping = Physics2D.OverlapCircleAll(transform.position, SettingsManager.GetFloatValue(SettingType.FragsAvoidanceDistance));
+        var overlapping = Physics2D.OverlapCircleAll(Handle.transform.position, SettingsManager.GetFloatValue(SettingType.FragsAvoidanceDistance));
         foreach (var col in overlapping)
         {
             if (col.gameObject.CompareTag("EnemyHandle"))

@@ -281,6 +281,11 @@ public class EnemyTests : GameTest
         PlacePlayer(-6, -5);
         Place(e[0], -6, 3);
         Place(e[1], -5.4f, 3);
+        // The bodies roam while the sword's root stays at its spawn point: the search is around the handle.
+        Vector3 handle = e[0].Handle.position, blade = e[0].Blade.position;
+        e[0].transform.position += new Vector3(0, 20);
+        e[0].Handle.transform.position = handle;
+        e[0].Blade.transform.position = blade;
         Host.Run(0.2f);
         Assert.True(e[0].Handle.velocity.x < -0.3f);
     }
