@@ -507,6 +507,7 @@ public static class GameScene
             selectWave.SetActive(false);
             waves.RunNextWave();
         });
+        MakeButton("SelectWaveResetButton", selectWave.transform, new Vector2(0.5f, 0), 450, 120, 400, 120, () => waves.ResetWaves());
         selectWave.SetActive(false);
 
         // Settings: sound toggle, layout panel button, joypad side.
