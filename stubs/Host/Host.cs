@@ -23,8 +23,6 @@ namespace UnityEngine
             public PointerEventData data;
         }
 
-        public static IReadOnlyList<Exception> Errors => Engine.errors;
-
         public static void RegisterScene(string name, Action build)
         {
             scenes[name] = build;

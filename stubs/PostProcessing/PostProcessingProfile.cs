@@ -9,7 +9,6 @@ namespace UnityEngine.PostProcessing
     [System.Serializable]
     public abstract class PostProcessingModel
     {
-        public bool enabled;
     }
 
     [System.Serializable]

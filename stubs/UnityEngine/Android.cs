@@ -19,11 +19,6 @@ namespace UnityEngine
             return default;
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-            Print(methodName, args);
-        }
-
         // Prints `[Android] method(args)`; a bool answer is true.
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {

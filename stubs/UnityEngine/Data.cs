@@ -80,7 +80,6 @@ namespace UnityEngine
         }
 
         public string text { get; }
-        public override string ToString() => text;
     }
 
     public static class Resources

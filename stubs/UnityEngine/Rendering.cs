@@ -10,12 +10,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isVisible { get; internal set; }
 
-        public Material sharedMaterial
-        {
-            get { return material_; }
-            set { material_ = value; }
-        }
-
         public Material material
         {
             get { return material_ ?? (material_ = new Material((Shader)null)); }

@@ -23,9 +23,6 @@ namespace UnityEngine
             internal set { frameDelta = value; }
         }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
-        public static float realtimeSinceStartup => (float)unscaledD;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public PhysicsMaterial2D sharedMaterial { get; set; }
 
         /// <summary>The Rigidbody2D on this object or the nearest parent, as in Unity.</summary>
         public Rigidbody2D attachedRigidbody

@@ -25,16 +25,6 @@ namespace UnityEngine
         /// <summary>Local point on this body.</summary>
         public Vector2 anchor { get; set; }
 
-        /// <summary>
-        /// Local point on connectedBody (a world point when there is none). With autoConfigureConnectedAnchor
-        /// (Unity's default) it is taken from where the anchor is when the joint first acts.
-        /// </summary>
-        public Vector2 connectedAnchor
-        {
-            get { return connected; }
-            set { connected = value; }
-        }
-
         public bool autoConfigureConnectedAnchor { get; set; } = true;
 
         /// <summary>Takes the connected anchor from the current poses if it is to be configured (before the bodies move).</summary>

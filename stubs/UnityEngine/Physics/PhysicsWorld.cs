@@ -324,11 +324,6 @@ namespace UnityEngine
                     || (ReferenceEquals(first, other.second) && ReferenceEquals(second, other.first));
             }
 
-            public override bool Equals(object obj)
-            {
-                return obj is Pair other && Equals(other);
-            }
-
             public override int GetHashCode()
             {
                 return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(first)

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
         Acceleration = 5
     }
 

@@ -17,7 +17,6 @@ namespace UnityEngine
     [System.Flags]
     public enum RigidbodyConstraints2D
     {
-        None = 0,
         FreezePositionX = 1,
         FreezePositionY = 2,
         FreezePosition = 3,
@@ -58,12 +57,6 @@ namespace UnityEngine
                     angularVelocity = 0f;
                 }
             }
-        }
-
-        public bool isKinematic
-        {
-            get { return type == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         }
 
         public Vector2 position
