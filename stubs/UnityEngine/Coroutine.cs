@@ -36,20 +36,18 @@ namespace UnityEngine
 
         private readonly MonoBehaviour owner;
         private readonly IEnumerator routine;
-        internal readonly string methodName;
         private bool done;
         private Phase phase;
         private int frame;
         private object waitOn;
 
-        private Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        private Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
             this.routine = routine;
-            this.methodName = methodName;
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null || !Object.Alive(owner))
             {
@@ -60,7 +58,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine(owner, routine, methodName);
+            var c = new Coroutine(owner, routine);
             running.Add(c);
             c.Step();
             return c;

@@ -185,7 +185,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Coroutine.Start(this, routine, null);
+            return Coroutine.Start(this, routine);
         }
 
         public void StopAllCoroutines()
