@@ -136,7 +136,7 @@ namespace UnityEngine
                 phase = Phase.Update;
                 if (y is IEnumerator nested)
                 {
-                    y = Start(owner, nested, null);
+                    y = Start(owner, nested);
                 }
                 if (y is Coroutine || y is AsyncOperation)
                 {
