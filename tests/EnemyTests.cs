@@ -308,6 +308,8 @@ public class EnemyTests : GameTest
         var e = GameScene.Waves.Enemies[0];
         var marker = e.GetComponentInChildren<EnemyMarkerConnector>().Marker;
         Host.Frame();
+        // The menu's wave went with its markers.
+        Assert.Equal(GameScene.Waves.Enemies.Count, Host.SceneObjects.Count(o => o.GetComponent<EnemiesMarkers>() != null));
         Assert.False(marker.activeSelf);
         e.transform.position += new Vector3(30, 0);
         Host.Run(0.1f);

@@ -80,6 +80,10 @@ public class MenuTests : GameTest
         Run("key Escape");
         Assert.Equal(MainGameManager.GameState.Playing, MainGameManager.State);
         Assert.InRange(Time.timeScale, 0.2f, 0.99f);
+        Run("key Escape");
+        Assert.Equal("PAUSESCR", GameScene.Manager.GetCurrentWindow());
+        Run("key Escape");
+        Assert.Equal(MainGameManager.GameState.Playing, MainGameManager.State);
 
         SlowMoManager.StopSlowMotion(false);
         Run("click PauseButton", "click PauseCloseButton");

@@ -136,12 +136,18 @@ public class WaveTests : GameTest
         Host.Run(3.5f);
         Assert.True(Results.activeSelf);
         Assert.Equal("1", GameScene.Manager.ResultScreen.PlayerScore.text);
+        // The old wave's blades wait where the player comes back: gone before they can hit.
+        foreach (var enemy in W.Enemies)
+        {
+            enemy.transform.position += GameScene.Player.Blade.transform.position - enemy.Blade.transform.position;
+        }
         Run("click RestartButton", "wait 0.5");
         Assert.False(Results.activeSelf);
         Assert.Equal(MainGameManager.GameState.Playing, MainGameManager.State);
         Assert.False(W.InfiniteMode);
         Assert.Equal(1, W.CurrentWave);
         Assert.Equal(100, GameScene.PlayerHealth.CurrentHealth);
+        Assert.Equal(0, GameScene.Combo.AdditionalBladeDamage());
         Die();
         Run("key Escape", "wait 0.5");
         Assert.False(Results.activeSelf);

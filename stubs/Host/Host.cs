@@ -128,6 +128,8 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            // What the host's input destroyed between frames goes first, as Unity's event system runs in Update.
+            Engine.RunDestroys();
             float dt = FrameSeconds;
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;

@@ -89,16 +89,22 @@ namespace UnityEngine
             }
         }
 
-        // Update / FixedUpdate to started, enabled behaviours of live objects, in creation order.
+        // Update / FixedUpdate to started, enabled behaviours of live objects, in creation order: those
+        // that were so when the pass began (one enabled during the pass waits for the next) and still are.
         internal static void SendAll(string message)
         {
-            foreach (var mb in behaviours.ToArray())
+            foreach (var mb in behaviours.FindAll(b => Updatable(b, message)))
             {
-                if (mb.started && !mb.destroyed && mb.enabled && FindMethod(mb.GetType(), message, 0) != null && mb.owner.Live)
+                if (Updatable(mb, message))
                 {
                     Send(mb, message);
                 }
             }
+        }
+
+        private static bool Updatable(MonoBehaviour mb, string message)
+        {
+            return mb.started && !mb.destroyed && mb.enabled && FindMethod(mb.GetType(), message, 0) != null && mb.owner.Live;
         }
 
         internal static void RunStarts()
@@ -319,6 +325,12 @@ namespace UnityEngine
                 var tree = Subtree(go, true);
                 foreach (var o in tree)
                 {
+                    // A renderer seen when it is destroyed leaves the view.
+                    if (o.GetComponent<Renderer>() is Renderer r && r.isVisible)
+                    {
+                        r.isVisible = false;
+                        o.SendMessage("OnBecameInvisible", null);
+                    }
                     foreach (var c in o.components.ToArray())
                     {
                         if (c is MonoBehaviour mb)
