@@ -4,12 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 
 /// <summary>
 /// The typed commands, one a line: wait S · click NAME · touch NAME X Y · move X Y · release ·
-/// slide NAME V · key NAME [S] · state · # comment. Output goes to Console.Out. Each input (click,
-/// touch, move, release, slide, key) is followed by one frame, as no two inputs share a frame.
+/// slide NAME V · key NAME [S] · controls joypad|sticks · autorun on|off · material SHADER|dispose ·
+/// state · # comment. Output goes to Console.Out. Each input (click, touch, move, release, slide,
+/// key) is followed by one frame, as no two inputs share a frame.
 /// </summary>
 public static class Commands
 {
@@ -19,11 +21,15 @@ public static class Commands
     private static GameObject touched;
     private static Vector2 fingerPosition;
 
-    /// <summary>Forgets the finger (a new start).</summary>
+    // The post-processing stack's part: the one MaterialFactory of `material`.
+    private static MaterialFactory materials = new MaterialFactory();
+
+    /// <summary>Forgets the finger and the materials (a new start).</summary>
     public static void Reset()
     {
         touched = null;
         fingerPosition = Vector2.zero;
+        materials = new MaterialFactory();
     }
 
     /// <summary>Runs every line of the reader; with echo each command is printed first.</summary>
@@ -73,11 +79,22 @@ public static class Commands
                 case "key":
                     Need(words, 2);
                     return Key(words[1], words.Length > 2 ? Number(words[2]) : 0f);
+                case "controls":
+                    Need(words, 2);
+                    Sticks(Switch(words[1], "sticks", "joypad"));
+                    return true;
+                case "autorun":
+                    Need(words, 2);
+                    GameScene.Waves.Autorun = Switch(words[1], "on", "off");
+                    return true;
+                case "material":
+                    Need(words, 2);
+                    return Material(line.Trim().Substring(words[0].Length).Trim());
                 case "state":
                     Console.Write(State());
                     return true;
                 default:
-                    return Fail("unknown command '" + words[0] + "' (wait, click, touch, move, release, slide, key, state, #)");
+                    return Fail("unknown command '" + words[0] + "' (wait, click, touch, move, release, slide, key, controls, autorun, material, state, #)");
             }
         }
         catch (FormatException e)
@@ -202,6 +219,44 @@ public static class Commands
         return true;
     }
 
+    /// <summary>
+    /// The DoubleSword with its move and double sticks, or the Joypad (the default): the
+    /// DoubleJoystickController's state is static, so only one of them may stand in the scene.
+    /// </summary>
+    public static void Sticks(bool sticks)
+    {
+        Find("Joypad").SetActive(!sticks);
+        foreach (var name in new[] { "DoubleSword", "MoveStick", "DoubleStick" })
+        {
+            Find(name).SetActive(sticks);
+        }
+    }
+
+    /// <summary>
+    /// Prints the material the example's MaterialFactory gives for the shader name (the same one
+    /// again for a name already asked), or disposes the factory, which destroys its materials.
+    /// </summary>
+    public static bool Material(string shader)
+    {
+        if (shader == "dispose")
+        {
+            materials.Dispose();
+            Host.Frame();
+            Console.WriteLine("materials disposed");
+            return true;
+        }
+        try
+        {
+            var material = materials.Get(shader);
+            Console.WriteLine("material " + material.name + " #" + material.GetHashCode());
+            return true;
+        }
+        catch (ArgumentException e)
+        {
+            return Fail(e.Message);
+        }
+    }
+
     /// <summary>What `state` prints.</summary>
     public static string State()
     {
@@ -243,7 +298,29 @@ public static class Commands
 
         var screens = GameScene.Screens.Where(s => s != null && s.activeInHierarchy).Select(s => s.name);
         text.AppendLine("screens " + string.Join(" ", screens));
+
+        var texts = UnityEngine.Object.FindObjectsOfType<Text>().Select(t => t.name + " \"" + t.text + "\"");
+        var dots = waves.Dots.Concat(new[] { waves.BossDot }).Where(d => d.gameObject.activeInHierarchy && d.sprite != null);
+        text.AppendLine("texts " + string.Join(" | ", texts) + " | dots " + string.Join(" ", dots.Select(d => d.sprite.name)));
+        var bouncer = Find("Bouncer").transform;
+        text.AppendLine("props box " + Whole("BreakableBox", "BoxPiece") + " | hay " + Whole("HayStack", "HayHalf")
+            + " | bouncer x " + F(bouncer.position.x) + (bouncer.localScale.x > 0 ? " right" : " left")
+            + " | crate " + Where("SpawnedCrate(Clone)") + " | bird " + Where("RespawnedBird(Clone)"));
+        text.AppendLine("wheel _MotionAmount " + F(Find("Wheel").GetComponent<SpriteRenderer>().material.GetFloat("_MotionAmount")));
         return text.ToString();
+    }
+
+    /// <summary>"whole" while the prop stands, else how many of its pieces are left.</summary>
+    private static string Whole(string prop, string piece)
+    {
+        return Find(prop) != null ? "whole" : Host.SceneObjects.Count(g => g.name.StartsWith(piece)) + " pieces";
+    }
+
+    /// <summary>Where the named object is, or "none".</summary>
+    private static string Where(string name)
+    {
+        var go = Find(name);
+        return go != null ? P(go.transform.position) : "none";
     }
 
     private static GameObject Target(string name)
@@ -268,6 +345,16 @@ public static class Commands
         {
             throw new FormatException(words[0] + ": missing arguments");
         }
+    }
+
+    /// <summary>True for the first word, false for the second.</summary>
+    private static bool Switch(string word, string on, string off)
+    {
+        if (word != on && word != off)
+        {
+            throw new FormatException(on + " or " + off + ", not '" + word + "'");
+        }
+        return word == on;
     }
 
     private static float Number(string word)

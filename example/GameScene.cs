@@ -429,6 +429,10 @@ public static class GameScene
         dynamicJoystick.JoystickSprite = floatingSprite;
         dynamicJoystick.target = floatingTarget.transform;
         dynamicJoystick.handle = handle.transform;
+        // The DoubleSword and its sticks stand only after `controls sticks`; the Joypad is the default.
+        doubleSword.SetActive(false);
+        moveStick.SetActive(false);
+        doubleStick.SetActive(false);
 
         // Rotator screen (the stab wind-up).
         var rotator = Stretch("RotatorScreen", canvas.transform);

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +23,23 @@ public abstract class GameTest
         {
             Assert.True(Commands.Run(command), command);
         }
+    }
+
+    /// <summary>What the commands print.</summary>
+    protected static string Output(params string[] commands)
+    {
+        var console = Console.Out;
+        var text = new StringWriter();
+        Console.SetOut(text);
+        try
+        {
+            Run(commands);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return text.ToString();
     }
 
     /// <summary>Start, close the tutorial: the story game is running.</summary>

@@ -1,6 +1,4 @@
-using System;
 using UnityEngine;
-using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,15 +7,12 @@ public class LibraryTests : GameTest
     [Fact]
     public void MaterialFactoryKeepsOneMaterialPerShader()
     {
-        var factory = new MaterialFactory();
-        var bloom = factory.Get("Hidden/Post FX/Bloom");
-        Assert.Equal("PostFX - Bloom", bloom.name);
-        Assert.Same(bloom, factory.Get("Hidden/Post FX/Bloom"));
-        Assert.Throws<ArgumentException>(() => factory.Get("Hidden/Post FX/Nothing"));
-        factory.Dispose();
-        Host.Frame();
-        Assert.True(bloom == null);
-        Assert.True(factory.Get("Hidden/Post FX/Bloom") != null);
+        string bloom = Output("material Hidden/Post FX/Bloom");
+        Assert.StartsWith("material PostFX - Bloom #", bloom);
+        Assert.Equal(bloom, Output("material Hidden/Post FX/Bloom"));
+        Assert.False(Commands.Run("material Hidden/Post FX/Nothing"));
+        Run("material dispose");
+        Assert.NotEqual(bloom, Output("material Hidden/Post FX/Bloom"));
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Analytics;
 using UnityEngine;
@@ -7,22 +6,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-    private static string Output(params string[] commands)
-    {
-        var console = Console.Out;
-        var text = new StringWriter();
-        Console.SetOut(text);
-        try
-        {
-            Run(commands);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return text.ToString();
-    }
-
     private static string Last(string name)
     {
         return Flurry.Log.Last(e => e.StartsWith(name + " "));

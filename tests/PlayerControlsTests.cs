@@ -28,7 +28,8 @@ public class PlayerControlsTests : GameTest
         Assert.Equal(new Vector3(100, 0, 0), Find("JoypadNipple").transform.localPosition);
         Assert.Equal(3f, target.position.x - Handle.position.x, 1);
         Run("wait 0.5");
-        Assert.True(Handle.position.x > 2);
+        float full = Handle.position.x;
+        Assert.True(full > 2);
         Assert.True(target.GetComponent<SpriteRenderer>().color.a > 0.5f);
         Assert.Equal(1, Handle.gravityScale);
         Run("release");
@@ -37,6 +38,11 @@ public class PlayerControlsTests : GameTest
         Assert.InRange(Handle.gravityScale, 0.4f, 0.6f);
         Run("wait 1.1");
         Assert.Equal(0, Handle.gravityScale);
+        // A half push: Force 0.5 and a slower sword.
+        float x = Handle.position.x;
+        Run("touch Joypad 350 200", "wait 0.5");
+        Assert.Equal(0.5f, DoubleJoystickController.Force, 3);
+        Assert.InRange(Handle.position.x - x, 0.5f, full * 0.75f);
     }
 
     [Fact]
@@ -136,7 +142,7 @@ public class PlayerControlsTests : GameTest
         var handle = Find("DoubleSwordHandle").GetComponent<Rigidbody2D>();
         var blade = Find("DoubleSwordBlade").GetComponent<Rigidbody2D>();
         float x = handle.position.x;
-        Run("touch MoveStick 300 540", "wait 0.5");
+        Run("controls sticks", "touch MoveStick 300 540", "wait 0.5");
         Assert.True(handle.gravityScale == 0 && handle.position.x > x + 2);
         Run("release", "wait 0.1");
         Assert.Equal(1, handle.gravityScale);

@@ -176,7 +176,7 @@ public class WaveTests : GameTest
     public void WaveEditorBuildsTheNextWaveWithinTheSpawnPoints()
     {
         StartStoryGame();
-        W.Autorun = false;
+        Run("autorun off");
         WinAndContinue();
         Assert.True(W.SelectWaveScreen.activeSelf);
         Assert.Equal(1, W.CurrentWave);
@@ -189,7 +189,7 @@ public class WaveTests : GameTest
         Assert.Equal(2, W.CurrentWave);
         Assert.Equal(new[] { "Mage(Clone)", "Thief(Clone)" }, W.Enemies.Select(e => e.name).Distinct().OrderBy(n => n));
         Assert.Equal(7, W.Enemies.Count);
-        W.Autorun = true;
+        Run("autorun on");
         W.ResetWaves();
         Assert.Equal(1, W.CurrentWave);
         Assert.Equal(2, W.Enemies.Count);
