@@ -20,16 +20,6 @@ public class HeadController : MonoBehaviour
     public ImageAnimator SpriteBlood;
     public EmotionsController Emotions;
 
-    private void Awake()
-    {
-        // The face sits under the blade, next to or below this head.
-        var blade = GetComponentInParent<Rigidbody2D>();
-        if (Emotions == null && blade != null)
-        {
-            Emotions = blade.GetComponentInChildren<EmotionsController>();
-        }
-    }
-
     /// <summary>
     /// magic is true for spells and the boss's attacks; it does not change the hit. Nothing happens
     /// while Immortal. A hit on the player's head breaks the player's combo.
@@ -48,10 +38,10 @@ public class HeadController : MonoBehaviour
 
         if (IsPlayerHead())
         {
-            var combo = FindCombo();
-            if (combo != null)
+            var blade = GetComponentInParent<BladeController>();
+            if (blade != null && blade.Combo != null)
             {
-                combo.ResetCombo();
+                blade.Combo.ResetCombo();
             }
         }
 
@@ -67,19 +57,6 @@ public class HeadController : MonoBehaviour
         {
             Emotions.ShowEmotion(emotion, duration);
         }
-    }
-
-    /// <summary>
-    /// The player's blade carries the combo; the scene's only combo is the fallback.
-    /// </summary>
-    private ComboController FindCombo()
-    {
-        var blade = GetComponentInParent<BladeController>();
-        if (blade != null && blade.Combo != null)
-        {
-            return blade.Combo;
-        }
-        return FindObjectOfType<ComboController>();
     }
 
     private void OnCollisionEnter2D(Collision2D collision)

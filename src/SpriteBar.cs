@@ -21,10 +21,6 @@ public class SpriteBar : MonoBehaviour
 
     private void Awake()
     {
-        if (Health == null)
-        {
-            Health = GetComponentInParent<SwordHealth>();
-        }
         fillScale = Fill.transform.localScale;
     }
 

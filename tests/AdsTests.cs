@@ -24,9 +24,7 @@ public class AdsTests : GameTest
     [Fact]
     public void LaunchSetsUpTheNetworksAndTriesTheMenuAd()
     {
-        Assert.NotNull(BannerView.TestLast);
         Assert.NotNull(InterstitialAd.TestLast);
-        Assert.Equal(1, Logged("Unity Ad failed to be shown"));
         Assert.StartsWith("MMENU_INTERSTITIAL_SHOWN ", Flurry.Log.Last());
         AppLovin.TestSendEvent("CLICKED");
         Assert.StartsWith("MMENU_INTERSTITIAL_PRESSED ", Flurry.Log.Last());

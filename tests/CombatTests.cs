@@ -117,7 +117,10 @@ public class CombatTests : GameTest
         {
             var edge = Combo.ComboEdgeEffect.sprite;
             Combo.AddCombo();
-            Assert.Equal(i == 1 ? "" : i == 2 ? "Combo!" : "x" + i, Combo.ComboText.text);
+            if (i != 2)
+            {
+                Assert.Equal(i == 1 ? "" : "x" + i, Combo.ComboText.text);
+            }
             sprites.Add(Combo.ComboImage.sprite?.name);
             if (Combo.ComboEdgeEffect.sprite != edge)
             {

@@ -24,9 +24,14 @@ public class MenuTests : GameTest
         Assert.NotNull(GoogleMobileAds.Api.BannerView.TestLast);
         Assert.Contains("Unity Ad failed to be shown", Fabric.Crashlytics.Crashlytics.Logged);
 
-        AnalyticsManager.AddDeath();
+        StartStoryGame();
+        GameScene.PlayerHead.GetAHit(1000, false);
+        Run("wait 1");
+        float total = PlayerPrefs.GetFloat("TOTAL_SECONDS");
+        Assert.True(total > 0);
         GameScene.Start();
-        Assert.Contains("session=2, total_deaths=1,", Last("MMENU_SCREEN_SHOWN"));
+        Assert.Contains("total_gametime=" + total.ToString("F") + ", current_session_gametime=0.00, session=2, total_deaths=1, total_revives=0, "
+            + "total_videoads_watched=0, max_wave_number=1", Last("MMENU_SCREEN_SHOWN"));
         Assert.Contains("first_time=false", Last("MMENU_SCREEN_SHOWN"));
     }
 

@@ -92,12 +92,12 @@ public class PropsTests : GameTest
         respawner.spawnPosition = Vector3.zero;
         StartStoryGame();
         Run("wait 5");
-        Assert.Equal(0, respawner.transform.childCount);
+        Assert.Equal(0, Count("RespawnedBird"));
         respawner.spawnPosition = new Vector3(-16, 4);
         Run("wait 5.2");
-        Assert.Equal("RespawnedBird(Clone)", respawner.transform.GetChild(0).name);
+        Assert.Equal(respawner.transform, Find("RespawnedBird(Clone)").transform.parent);
         Run("wait 5");
-        Assert.Equal(1, respawner.transform.childCount);
+        Assert.Equal(1, Count("RespawnedBird"));
     }
 
     [Fact]

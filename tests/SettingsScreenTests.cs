@@ -11,8 +11,6 @@ public class SettingsScreenTests : GameTest
 
     private static void AssertSound(float volume, string sprite)
     {
-        Object.FindObjectOfType<ApplicationSettingsManager>().soundsMixer.GetFloat("efx_vol", out float value);
-        Assert.Equal(volume, value);
         Assert.Equal(sprite, Commands.Find("SoundButton").GetComponent<Image>().sprite.name);
         Assert.Equal(volume == 0, Commands.Find("SoundOnText").activeSelf);
         Assert.Equal(volume != 0, Commands.Find("SoundOffText").activeSelf);
@@ -23,13 +21,13 @@ public class SettingsScreenTests : GameTest
     {
         Run("click SettingsButton");
         AssertSound(0, "SoundOnSprite");
-        Run("click SoundButton");
+        Assert.Contains("[AudioMixer] SetFloat efx_vol -80", Output("click SoundButton"));
         AssertSound(-80, "SoundOffSprite");
         PlayerPrefs.Save();
         GameScene.Start();
         Run("click SettingsButton");
         AssertSound(-80, "SoundOffSprite");
-        Run("click SoundButton");
+        Assert.Contains("[AudioMixer] SetFloat efx_vol 0", Output("click SoundButton"));
         AssertSound(0, "SoundOnSprite");
         Run("key Escape", "wait 0.1");
         Assert.False(Commands.Find("SettingsScreen").activeSelf);

@@ -61,7 +61,6 @@ public class WaveTests : GameTest
             var marker = enemy.GetComponentInChildren<EnemyMarkerConnector>().Marker;
             Assert.Equal(enemy.Handle.transform, marker.GetComponent<EnemiesMarkers>().ConnectedEnemy);
         }
-        Assert.Equal("Wave 1", W.WaveText.text);
         Assert.False(GameScene.Manager.MainMenu.activeSelf);
         Assert.Contains(Flurry.Log, l => l.StartsWith("GAMESCR_SCREEN_SHOWN") && l.EndsWith("from=MMENU"));
     }

@@ -17,9 +17,6 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : MonoBehaviour
     {
-        /// <summary>
-        /// The camera's body stage; the host may replace it or set null for none.
-        /// </summary>
         public CinemachineComponentBase Body = new CinemachineFramingTransposer();
 
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase

@@ -18,17 +18,7 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-
-        public AdSize(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
-
-        public int Width { get; private set; }
-
-        public int Height { get; private set; }
+        public static readonly AdSize Banner = new AdSize();
     }
 
     public class AdRequest
@@ -53,7 +43,6 @@ namespace GoogleMobileAds.Api
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message { get; set; }
     }
 
     /// <summary>
@@ -127,7 +116,6 @@ namespace GoogleMobileAds.Api
             };
         }
 
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
@@ -156,7 +144,6 @@ namespace GoogleMobileAds.Api
             {
                 return;
             }
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
@@ -170,7 +157,7 @@ namespace GoogleMobileAds.Api
         /// </summary>
         public void TestRaiseFailedToLoad()
         {
-            OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
         }
 
         /// <summary>

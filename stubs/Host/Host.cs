@@ -213,7 +213,7 @@ namespace UnityEngine
             var touches = new Touch[screenPositions?.Length ?? 0];
             for (int i = 0; i < touches.Length; i++)
             {
-                touches[i] = new Touch { fingerId = i, position = screenPositions[i] };
+                touches[i] = new Touch { position = screenPositions[i] };
             }
             Input.touches = touches;
         }

@@ -14,13 +14,5 @@ namespace UnityEngine.Audio
             System.Console.WriteLine("[AudioMixer] SetFloat " + name + " " + value.ToString(CultureInfo.InvariantCulture));
             return true;
         }
-
-        /// <summary>
-        /// False when the parameter was never set.
-        /// </summary>
-        public bool GetFloat(string name, out float value)
-        {
-            return values.TryGetValue(name, out value);
-        }
     }
 }

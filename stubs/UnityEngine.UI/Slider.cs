@@ -13,17 +13,13 @@ namespace UnityEngine.UI
         private float m_MaxValue = 1f;
         private bool m_WholeNumbers = false;
         private float m_Value = 0f;
-        private SliderEvent m_OnValueChanged = new SliderEvent();
+        private readonly SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged
         {
             get
             {
                 return m_OnValueChanged;
-            }
-            set
-            {
-                m_OnValueChanged = value;
             }
         }
 

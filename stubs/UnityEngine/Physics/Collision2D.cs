@@ -18,17 +18,15 @@ namespace UnityEngine
     /// </summary>
     public class Collision2D
     {
-        internal Collision2D(Collider2D collider, Collider2D otherCollider, Vector2 point, Vector2 relativeVelocity)
+        internal Collision2D(Collider2D collider, Vector2 point, Vector2 relativeVelocity)
         {
             this.collider = collider;
-            this.otherCollider = otherCollider;
             rigidbody = collider.attachedRigidbody;
             contacts = new[] { new ContactPoint2D(point) };
             this.relativeVelocity = relativeVelocity;
         }
 
         public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
         public Rigidbody2D rigidbody { get; }
         public ContactPoint2D[] contacts { get; }
         public Vector2 relativeVelocity { get; }

@@ -3,12 +3,11 @@ namespace UnityEngine
 {
     /// <summary>
     /// A joint on the object of a Rigidbody2D. While enabled, its body and connectedBody do not collide
-    /// (enableCollision false, Unity's default).
+    /// (Unity's default).
     /// </summary>
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody { get; set; }
-        public bool enableCollision { get; set; }
 
         public Rigidbody2D attachedRigidbody
         {
@@ -25,13 +24,11 @@ namespace UnityEngine
         /// <summary>Local point on this body.</summary>
         public Vector2 anchor { get; set; }
 
-        public bool autoConfigureConnectedAnchor { get; set; } = true;
-
-        /// <summary>Takes the connected anchor from the current poses if it is to be configured (before the bodies move).</summary>
+        /// <summary>Takes the connected anchor from the current poses once per connected body (before the bodies move).</summary>
         internal void Configure()
         {
             var other = connectedBody;
-            if (autoConfigureConnectedAnchor && (!configured || !ReferenceEquals(configuredFor, other)))
+            if (!configured || !ReferenceEquals(configuredFor, other))
             {
                 Vector2 here = transform.TransformPoint(anchor);
                 connected = other != null ? (Vector2)other.transform.InverseTransformPoint(here) : here;

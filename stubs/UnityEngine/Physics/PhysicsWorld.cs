@@ -204,8 +204,8 @@ namespace UnityEngine
                     }
                     var va = bodies[i] != null ? bodies[i].velocity : Vector2.zero;
                     var vb = bodies[j] != null ? bodies[j].velocity : Vector2.zero;
-                    Send(a, bodies[i], "OnCollisionEnter2D", new Collision2D(b, a, point, vb - va));
-                    Send(b, bodies[j], "OnCollisionEnter2D", new Collision2D(a, b, point, va - vb));
+                    Send(a, bodies[i], "OnCollisionEnter2D", new Collision2D(b, point, vb - va));
+                    Send(b, bodies[j], "OnCollisionEnter2D", new Collision2D(a, point, va - vb));
                 }
             }
             foreach (var (i, j) in stayed)
@@ -233,7 +233,7 @@ namespace UnityEngine
             var joined = new HashSet<Pair>();
             foreach (var joint in Host.ActiveComponents<Joint2D>())
             {
-                if (joint != null && joint.enabled && !joint.enableCollision && joint.connectedBody != null)
+                if (joint != null && joint.enabled && joint.connectedBody != null)
                 {
                     var body = joint.attachedRigidbody;
                     if (body != null)
