@@ -5,10 +5,10 @@ public class IntroController : MonoBehaviour
     public GameObject Tutor1;
     public GameObject Tutor2;
     /// <summary>
-    /// The game stays frozen while the tutorial shows, until BeginGame sets the time scale back to
+    /// The game freezes each time the tutorial shows, until BeginGame sets the time scale back to
     /// 1.
     /// </summary>
-    private void Awake()
+    private void OnEnable()
     {
        Time.timeScale = 0;
     }

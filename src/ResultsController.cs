@@ -64,13 +64,14 @@ public class ResultsController : MonoBehaviour
     public void HideAnimated()
     {
         var beginPosition = transform.position;
+        // SetUpdate(true) lets the slide run after Back, when the tutorial stops time.
         transform.DOMove(new Vector3(transform.position.x, transform.position.y + Screen.height), 0.3f)
             .OnComplete(() =>
             {
                 gameObject.SetActive(false);
                 // Puts the panel back at its start position for the next slide-in.
                 transform.position = beginPosition;
-            });
+            }).SetUpdate(true);
     }
 
     public void Continue()

@@ -148,6 +148,8 @@ public class WaveTests : GameTest
         Assert.Equal("MMENU", GameScene.Manager.GetCurrentWindow());
         Assert.True(Commands.Find("TutorialPage1").activeInHierarchy);
         Assert.Contains(Flurry.Log, l => l.StartsWith("GAMESCR_SCREEN_SHOWN") && l.EndsWith("from=RESULTSCR"));
+        Run("click StartButton", "wait 0.5");
+        Assert.True(Time.timeScale == 0 && GameScene.Manager.GetCurrentWindow() == "TUTORIAL");
     }
 
     [Fact]
