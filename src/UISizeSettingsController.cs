@@ -15,6 +15,7 @@ public class UISizeSettingsController : MonoBehaviour
     public float BaseJoystickSize = 300;
     public float BaseButtonsSize = 250;
     private float currentPercent;
+    private float timeScaleOnOpen;
 
     /// <summary>
     /// Whether this key exists decides if first-run defaults are written.
@@ -55,6 +56,7 @@ public class UISizeSettingsController : MonoBehaviour
     {
         // Opening the panel freezes the game and any slow motion; Close must undo both.
         SlowMoManager.PauseSlowMotion();
+        timeScaleOnOpen = Time.timeScale;
         Time.timeScale = 0;
         LoadSettings();
         // Setting the slider may invoke ChangeRelatives, so the loaded percent is applied first.
@@ -106,7 +108,7 @@ public class UISizeSettingsController : MonoBehaviour
 
     public void Close()
     {
-        Time.timeScale = 1;
+        Time.timeScale = timeScaleOnOpen;
         SlowMoManager.ResumeSlowMotionIfNeeded();
         UIMoveSettingsController.SetEnable(false, UpdateSize);
         gameObject.SetActive(false);

@@ -48,9 +48,11 @@ public class SettingsScreenTests : GameTest
         Assert.Equal(new Vector3(400, 300), Rect("Joypad").position);
         Run("click LayoutSaveButton");
         Assert.False(Commands.Find("LayoutPanel").activeSelf);
-        Assert.Equal(1, Time.timeScale);
+        // Close puts back the time the panel found: the menu stays frozen by the tutorial behind it.
+        Assert.Equal(0, Time.timeScale);
         Run("touch Joypad 400 300", "move 600 600", "release");
         Assert.Equal(new Vector3(400, 300), Rect("Joypad").position);
+        Time.timeScale = 1;
         SlowMoManager.StartSlowMotion();
         Run("wait 0.1", "click LayoutButton", "wait 0.5");
         Assert.Equal(0, Time.timeScale);
