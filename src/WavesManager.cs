@@ -383,8 +383,8 @@ public class WavesManager : MonoBehaviour
 
         if (PassedWavesAdIterator >= SettingsManager.GetFloatValue(SettingType.InterstatialAdsPeriod))
         {
-            AdsManager.ShowInterstitialAd(BeginNextWave);
             AnalyticsManager.GameShowInterstitial(CurrentWave + 1);
+            AdsManager.ShowInterstitialAd(BeginNextWave);
             PassedWavesAdIterator = 0;
             Debug.Log("Show interstitial ads");
         }

@@ -111,6 +111,7 @@ public class WaveTests : GameTest
         }
         // Every second wave, but none on the two waves before the boss's end of cycle.
         Assert.Equal(new[] { 0, 1, 1, 1, 1, 2 }, interstitials);
+        Assert.Equal(new[] { "max_wave=3", "max_wave=7" }, Flurry.Log.Where(l => l.StartsWith("GAMESCR_INTERSTITIAL_SHOWN")).Select(l => l.Split(' ').Last()));
         Assert.Equal(2, PlayerPrefs.GetInt("TOTAL_VIDEOADS"));
         // Wave 7 is wave 2 of cycle 1: health and damage grow by WaveMultiplier (0.5).
         Assert.Equal(1, SettingsManager.CurrentCycle);
