@@ -9,8 +9,14 @@ public class StabBladeController : MonoBehaviour
     public WavesManager WavesManager;
 
     /// <summary>
-    /// Damage is recomputed every frame so the combo bonus and live settings apply to the next hit.
+    /// Damage is recomputed when the stab blade appears and every frame, so the combo bonus and live
+    /// settings apply to the next hit.
     /// </summary>
+    private void OnEnable()
+    {
+        Update();
+    }
+
     void Update()
     {
         if (WavesManager.InfiniteMode)

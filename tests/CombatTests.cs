@@ -99,10 +99,16 @@ public class CombatTests : GameTest
         // Upside down above the blade: its head 0.8 from the stab's center, its blade 1.
         foe.transform.rotation = Quaternion.Euler(0, 0, 180);
         Put(foe, 0, 2.2f);
+        Combo.AddCombo();
         GameScene.PlayerControl.Stab();
         Host.Frame();
-        Assert.True(foe.GetComponent<SwordHealth>().CurrentHealth < 35);
-        Assert.Equal(1, Combo.AdditionalBladeDamage());
+        // The game's first stab, one step in: StabHeadDamage and StabBladeDamage with the combo's 3
+        // and 1, falling off by where the head and the blade met it.
+        float Falloff(Transform part) => 1 - ((Vector2)(part.position - Stab.center.position)).magnitude / 3;
+        var damage = (SettingsManager.GetFloatValue(SettingType.StabHeadDamage) + 3) * Falloff(foe.GetComponentInChildren<HeadController>().transform)
+            + (SettingsManager.GetFloatValue(SettingType.StabBladeDamage) + 1) * Falloff(foe.Blade.transform);
+        Assert.Equal(40 - damage, foe.GetComponent<SwordHealth>().CurrentHealth, 3);
+        Assert.Equal(2, Combo.AdditionalBladeDamage());
         Assert.True(foe.Blade.velocity.y > 1);
     }
 
