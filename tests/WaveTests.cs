@@ -110,6 +110,7 @@ public class WaveTests : GameTest
         }
         // Every second wave, but none on the two waves before the boss's end of cycle.
         Assert.Equal(new[] { 0, 1, 1, 1, 1, 2 }, interstitials);
+        Assert.Equal(new[] { "max_wave=3", "max_wave=7" }, Flurry.Log.Where(l => l.StartsWith("GAMESCR_INTERSTITIAL_SHOWN")).Select(l => l.Split(' ').Last()));
         Assert.Equal(2, PlayerPrefs.GetInt("TOTAL_VIDEOADS"));
         // Wave 7 is wave 2 of cycle 1: health and damage grow by WaveMultiplier (0.5).
         Assert.Equal(1, SettingsManager.CurrentCycle);
@@ -153,6 +154,8 @@ public class WaveTests : GameTest
         Assert.Equal("MMENU", GameScene.Manager.GetCurrentWindow());
         Assert.True(Commands.Find("TutorialPage1").activeInHierarchy);
         Assert.Contains(Flurry.Log, l => l.StartsWith("GAMESCR_SCREEN_SHOWN") && l.EndsWith("from=RESULTSCR"));
+        Run("click StartButton", "wait 0.5");
+        Assert.True(Time.timeScale == 0 && GameScene.Manager.GetCurrentWindow() == "TUTORIAL");
     }
 
     [Fact]
