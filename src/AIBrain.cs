@@ -121,10 +121,10 @@ public abstract class AIBrain : MonoBehaviour
     {
         var dist = SettingsManager.GetFloatValue(SettingType.AIAvoidanceDistance);
         var move = Vector3.zero;
-        var left = Physics2D.Linecast(Handle.transform.position, Vector2.left * 30, 1 << LayerMask.NameToLayer("Wall"));
-        var right = Physics2D.Linecast(Handle.transform.position, Vector2.right * 30, 1 << LayerMask.NameToLayer("Wall"));
-        var up = Physics2D.Linecast(Handle.transform.position, Vector2.up * 30, 1 << LayerMask.NameToLayer("Wall"));
-        var down = Physics2D.Linecast(Handle.transform.position, Vector2.down * 30, 1 << LayerMask.NameToLayer("Wall"));
+        var left = Physics2D.Linecast(Handle.transform.position, (Vector2)Handle.transform.position + Vector2.left * 30, 1 << LayerMask.NameToLayer("Wall"));
+        var right = Physics2D.Linecast(Handle.transform.position, (Vector2)Handle.transform.position + Vector2.right * 30, 1 << LayerMask.NameToLayer("Wall"));
+        var up = Physics2D.Linecast(Handle.transform.position, (Vector2)Handle.transform.position + Vector2.up * 30, 1 << LayerMask.NameToLayer("Wall"));
+        var down = Physics2D.Linecast(Handle.transform.position, (Vector2)Handle.transform.position + Vector2.down * 30, 1 << LayerMask.NameToLayer("Wall"));
 
         // Opposite walls both in range cancel out.
         if (left && left.distance < dist)

@@ -243,6 +243,14 @@ public class AIHumanKingAngelBOSSBrain : AIBrain
                 else
                 {
                     ChooseAttack(true);
+                    // A re-pick that leaves the slash hides the super blade and runs the new state
+                    // in this same tick.
+                    if (currentState != KingAngelStates.Slash)
+                    {
+                        SuperBlade.gameObject.SetActive(false);
+                        CheckState();
+                        break;
+                    }
                 }
 
                 CurrentMovement = MoveToPlayerAction;
@@ -450,13 +458,13 @@ public class AIHumanKingAngelBOSSBrain : AIBrain
 
             direction.Normalize();
 
-            // Vector3.Angle is unsigned, so the sign is taken from the spread angle to rotate the
-            // sprite toward the side it flies to.
-            var sign = angle > 0 ? -1 : 1;
+            // Vector3.Angle is unsigned, so the sign is taken from the side the arrow flies to, to
+            // rotate the sprite toward it.
+            var sign = direction.x > 0 ? -1 : 1;
 
             // The arrow is moved 4 units along its direction before firing, so it starts clear of
             // the boss.
-            arrow.transform.Translate(direction * 4);
+            arrow.transform.position += direction * 4;
             arrow.transform.Rotate(Vector3.forward, Vector3.Angle(Vector3.up, direction) * sign);
 
             arrow.Fire(direction * Manager.GetSettingValue(KingAngelSettingType.E_H_KINGA_WingsShootSpeed));

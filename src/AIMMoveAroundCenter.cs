@@ -5,7 +5,8 @@ public class AIMMoveAroundCenter : AIMovement
 {
     public override void ProcessFrameBehaviour(Rigidbody2D blade, Rigidbody2D handle, SwordController player, SettingsSaver manager, int[] settings, float[] additional)
     {
-        if (settings.Length < 1)
+        // Without additional data the move reads a second setting, the range around the origin.
+        if (settings.Length < (additional == null ? 2 : 1))
         {
             Debug.Log("AI ERROR! No Setting for Move provided");
             return;
@@ -30,8 +31,7 @@ public class AIMMoveAroundCenter : AIMovement
             Vector2 playerDif = playerPos - handle.position;
             Vector3 norm = Vector3.Normalize(playerDif);
 
-            // This reads settings[1], but the guard above only ensures one entry. The threshold is
-            // compared against the squared distance from the origin.
+            // The threshold settings[1] is compared against the squared distance from the origin.
             if (dif.sqrMagnitude < manager.GetSettingValue(settings[1]))
             {
                 handle.AddForce(norm * manager.GetSettingValue(settings[0]));    

@@ -20,9 +20,10 @@ public class AIMMoveAroundPlayer : AIMovement
         Vector2 dif = playerPos - handle.position;
         Vector3 norm = Vector3.Normalize(dif);
 
-        // The side is re-picked every frame, so consecutive frames can push in opposite directions
-        // instead of circling steadily.
-        float direction = Random.Range(0f, 1f) >= 0.5f ? 1 : -1;
+        // The side follows the handle's sideways motion, so it keeps circling the way it goes; only
+        // a handle without sideways motion picks a side at random.
+        float side = Vector3.Cross(norm, handle.velocity).z;
+        float direction = side != 0 ? (side > 0 ? 1 : -1) : (Random.Range(0f, 1f) >= 0.5f ? 1 : -1);
         // The force is perpendicular to the direction to the player, pushing sideways around them
         // rather than toward or away.
         Vector3 rotattionTwoFive = Quaternion.Euler(0f, 0f, direction * 90) * norm;;

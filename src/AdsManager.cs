@@ -93,6 +93,8 @@ public class AdsManager : MonoBehaviour
 
 		AnalyticsManager.DidVideoAdShown();
         CompleteAction = complete;
+        // A game interstitial has no type, so its clicks are reported as game clicks.
+        CurrentType = string.Empty;
 
         InterstitialsCount++;
         // With 4, requests 4, 8, 12 and so on use the full chain, and the counter then restarts at

@@ -20,11 +20,18 @@ public class DoubleJoystickController : MonoBehaviour, IBeginDragHandler, IDragH
 
     private void Update()
     {
-        // Input.GetTouch takes an index, so the stored pointer id is only read while the touch
-        // count is larger than it.
-        if (IsDragging && Input.touchCount > touchId)
+        // Input.GetTouch takes an index, not the stored pointer id, so the touch is found by its
+        // finger id; the mouse's pointer ids are negative.
+        int index = 0;
+        while (index < Input.touchCount && Input.GetTouch(index).fingerId != touchId)
+            index++;
+        if (IsDragging && touchId < 0)
         {
-            DragToMouse(touchId, Input.GetTouch(touchId).position);
+            DragToMouse(touchId, Input.mousePosition);
+        }
+        else if (IsDragging && index < Input.touchCount)
+        {
+            DragToMouse(touchId, Input.GetTouch(index).position);
         }
     }
 

@@ -22,11 +22,14 @@ public class DynamicJoystickController : MonoBehaviour, IBeginDragHandler, IDrag
     {
         if (IsDragging)
         {
-            // The stored pointer id is used as a touch index, so nothing moves until that many
-            // touches exist.
-            if (Input.touchCount <= touchId)
+            // The stored pointer id is a finger id, not a touch index, and negative for the mouse;
+            // nothing moves until that finger's touch exists.
+            int index = 0;
+            while (index < Input.touchCount && Input.GetTouch(index).fingerId != touchId)
+                index++;
+            if (touchId >= 0 && index == Input.touchCount)
                 return;
-            var position = Input.GetTouch(touchId).position;
+            var position = touchId < 0 ? Input.mousePosition : (Vector3)Input.GetTouch(index).position;
             JoystickSprite.enabled = true;
             DragToMouse(touchId, position);
         }

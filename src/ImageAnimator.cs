@@ -46,7 +46,8 @@ public class ImageAnimator : MonoBehaviour
 
     public void Play(bool terminate = true)
     {
-        if (isActiveAndEnabled && !isPlaying)
+        // isActiveAndEnabled is still false during Awake, so the flags are read themselves.
+        if (enabled && gameObject.activeInHierarchy && !isPlaying)
         {
             startRotation = transform.rotation;
             StartCoroutine(HandledAnimation(terminate));

@@ -17,11 +17,18 @@ public class NewJoystickController : MonoBehaviour, IBeginDragHandler, IDragHand
 
     private void FixedUpdate()
     {
-        // The stored pointer id is used as a touch index, so it is only read while enough touches
-        // exist.
-        if (IsDragging && Input.touchCount > touchId)
+        // The stored pointer id is a finger id, not a touch index, and negative for the mouse; a
+        // finger is only read while its touch exists.
+        int index = 0;
+        while (index < Input.touchCount && Input.GetTouch(index).fingerId != touchId)
+            index++;
+        if (IsDragging && touchId < 0)
         {
-            DragToMouse(touchId, Input.GetTouch(touchId).position);
+            DragToMouse(touchId, Input.mousePosition);
+        }
+        else if (IsDragging && index < Input.touchCount)
+        {
+            DragToMouse(touchId, Input.GetTouch(index).position);
         }
     }
 

@@ -13,6 +13,7 @@ public class SlowMoManager : MonoBehaviour
     public static SlowMoManager Instance;
 
     private Tween slowMoTween;
+    private Tween zoomTween;
     private CinemachineFramingTransposer transposer;
 
     private void Awake()
@@ -67,7 +68,7 @@ public class SlowMoManager : MonoBehaviour
         {
             // SetUpdate(true) runs the zoom on unscaled time, so it keeps its real duration while
             // timeScale is being lowered.
-            DOTween.To(
+            zoomTween = DOTween.To(
                 () => transposer.m_GroupFramingSize,
                 x => transposer.m_GroupFramingSize = x,
                 SettingsManager.GetFloatValue(SettingType.KillingSlomoZoom),
@@ -90,7 +91,7 @@ public class SlowMoManager : MonoBehaviour
             {
                 if (zoomIn)
                 {
-                    DOTween.To(
+                    zoomTween = DOTween.To(
                         () => transposer.m_GroupFramingSize,
                         x => transposer.m_GroupFramingSize = x,
                         0.5f,
@@ -135,6 +136,12 @@ public class SlowMoManager : MonoBehaviour
         {
             slowMoTween.Kill();
             slowMoTween = null;
+        }
+        // The start's zoom would otherwise keep writing the framing size after this reset.
+        if (zoomTween != null)
+        {
+            zoomTween.Kill();
+            zoomTween = null;
         }
 
         if (animated)

@@ -173,6 +173,9 @@ public class SwordController : MonoBehaviour
 
 	public void ResetSkills()
 	{
+		// A throw or stab still running ends here, so a new one does not run beside it.
+		StopAllCoroutines();
+		StabBlade.SetActive(false);
 		IsThrowing = false;
 		Blade.GetComponent<BladeController>().ThrowAttack = false;
 		throwButton.SetStatus(1f);

@@ -39,6 +39,11 @@ public class SwordHealth : MonoBehaviour
 	void Start()
 	{
 		manipulator = GetComponent<BaseSwordManipulator>();
+		// The player's maximum comes from its setting before the first fill, as Update keeps it.
+		if (IsPlayer)
+		{
+			MaxHealth = SettingsManager.GetFloatValue(SettingType.PlayerHealth);
+		}
 		ResetHealth();
 		Head.HeadControllerHit += HeadHit;
 	}

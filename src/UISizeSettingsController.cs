@@ -47,7 +47,10 @@ public class UISizeSettingsController : MonoBehaviour
         UpdateUI();
         
         // Starts with move mode off, then hides the panel; OnEnable turns move mode back on each
-        // time the panel opens.
+        // time the panel opens. A panel that starts active has frozen the game in OnEnable, which
+        // is undone here as in Close.
+        Time.timeScale = timeScaleOnOpen;
+        SlowMoManager.ResumeSlowMotionIfNeeded();
         UIMoveSettingsController.SetEnable(false, UpdateSize);
         gameObject.SetActive(false);
     }

@@ -107,13 +107,13 @@ public class WavesManager : MonoBehaviour
         AnalyticsManager.UpdateMaxWaveCount(CurrentWave);
 
         // Past the last wave the index wraps; at 5 waves, wave 6 maps to index 0 and starts a new
-        // cycle.
+        // cycle, once: a restarted wave 6 finds its cycle already counted.
         int waveIndex = CurrentWave - 1;
         if(waveIndex >= Waves.Length)
         {
             waveIndex %= Waves.Length;
 
-            if(waveIndex == 0)
+            if(waveIndex == 0 && SettingsManager.CurrentCycle < (CurrentWave - 1) / Waves.Length)
             {
                 SettingsManager.IncrementCycle();
             }

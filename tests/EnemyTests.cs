@@ -211,6 +211,7 @@ public class EnemyTests : GameTest
         Assert.Equal(5, arrows.First().GetComponent<BladeController>().Damage);
         Assert.Equal(new[] { -24f, -12, 0, 12, 24 }, v.Select(x => (float)Math.Round(Mathf.DeltaAngle(Ang(v[0]), Ang(x)))).OrderBy(a => a));
         Assert.All(v, x => Assert.InRange(x.magnitude, 13.5f, 14.5f));
+        Assert.All(arrows, a => Assert.True(Vector2.Dot(a.transform.up, a.GetComponent<Rigidbody2D>().velocity.normalized) > 0.9f));
         Until(() => king.LaserBeam.gameObject.activeSelf, 8);
         Assert.Equal(15, arrows.Count());
         Assert.False(head.Immortal);
@@ -229,6 +230,14 @@ public class EnemyTests : GameTest
         PlacePlayer(0.5f, 4);
         Until(() => blade.gameObject.activeSelf);
         Assert.Equal(12, blade.Damage);
+        // Far below before it comes close: the boss turns to its laser and the blade goes.
+        Vector2 above = GameScene.Player.Handle.position;
+        PlacePlayer(e.Handle.position.x, e.Handle.position.y - 6);
+        Host.Frame();
+        Assert.False(blade.gameObject.activeSelf);
+        Until(() => e.GetComponent<AIHumanKingAngelBOSSBrain>().LaserBeam.gameObject.activeSelf);
+        PlacePlayer(above.x, above.y);
+        Until(() => blade.gameObject.activeSelf);
         Until(() => GameScene.PlayerStun.IsStunned, 3);
         Assert.True(GameScene.PlayerHealth.CurrentHealth <= 88);
         Assert.EndsWith("Happy", Face(e));
@@ -277,6 +286,13 @@ public class EnemyTests : GameTest
         Place(e[0], -10.2f, 3);
         Host.Run(0.2f);
         Assert.InRange(e[0].Handle.velocity.x, -0.05f, 0.05f);
+        // Away from the origin the casts still run straight from the handle: a thin post on its left.
+        wall.transform.position = new Vector3(6.4f, -4.5f);
+        wall.GetComponent<CircleCollider2D>().radius = 0.1f;
+        PlacePlayer(8, 3);
+        Place(e[0], 8, -4.5f);
+        Host.Run(0.2f);
+        Assert.True(e[0].Handle.velocity.x > 0.3f);
         UnityEngine.Object.Destroy(wall);
         PlacePlayer(-6, -5);
         Place(e[0], -6, 3);

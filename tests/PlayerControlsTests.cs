@@ -149,4 +149,37 @@ public class PlayerControlsTests : GameTest
         Run("touch DoubleStick 1820 540", "wait 1");
         Assert.True(blade.rotation < -75 && blade.rotation > -100 && blade.gravityScale == 0);
     }
+
+    /// <summary>
+    /// Finger 1 presses the stick's centre beside finger 0, finger 0 lifts and finger 1 moves by the
+    /// offset; then the mouse (pointer -1) does the same.
+    /// </summary>
+    static void SecondFingerThenMouse(string stick, Vector2 offset, System.Func<bool> moved)
+    {
+        var go = Find(stick);
+        Vector2 at = go.transform.position;
+        Host.SetFingers(new Touch { fingerId = 0, position = new Vector2(1800, 1000) }, new Touch { fingerId = 1, position = at });
+        Host.PointerDown(go, at, 1);
+        Host.Frame();
+        Host.SetFingers(new Touch { fingerId = 1, position = at + offset });
+        Host.Run(0.1f);
+        Assert.True(moved(), stick + " finger");
+        Host.SetFingers();
+        Host.PointerUp(go, at + offset, 1);
+        Host.SetMouse(at + offset);
+        Host.PointerDown(go, at, -1);
+        Host.Run(0.1f);
+        Assert.True(moved(), stick + " mouse");
+        Host.PointerUp(go, at + offset, -1);
+    }
+
+    [Fact]
+    public void SticksFollowTheirOwnFingerAndTheMouse()
+    {
+        Alone();
+        SecondFingerThenMouse("Joypad", new Vector2(100, 0), () => DoubleJoystickController.Force > 0.9f);
+        SecondFingerThenMouse("FloatingStick", new Vector2(50, 0), () => Find("FloatingStickTarget").transform.position.x > 6);
+        Run("controls sticks");
+        SecondFingerThenMouse("MoveStick", new Vector2(100, 0), () => Find("MoveStickTarget").transform.position.x > Find("DoubleSwordHandle").transform.position.x + 1.5f);
+    }
 }

@@ -136,6 +136,9 @@ public class PropsTests : GameTest
         Assert.Equal(0, blood.transform.eulerAngles.z, 2);
         Host.Frame();
         Assert.False(renderer.enabled);
+        // RunOnAwake plays as the object comes.
+        blood.RunOnAwake = true;
+        Assert.True(Object.Instantiate(blood.gameObject).GetComponent<SpriteRenderer>().enabled);
     }
 
     [Fact]

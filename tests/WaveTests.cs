@@ -161,6 +161,8 @@ public class WaveTests : GameTest
     [Fact]
     public void ReviveNeedsAFinishedAdAndComesOnce()
     {
+        // One wave a cycle: wave 2 is the first of cycle 1, and its restart counts no new cycle.
+        W.Waves = new[] { W.Waves[1] };
         StartStoryGame();
         WinAndContinue();
         Die();
@@ -175,6 +177,7 @@ public class WaveTests : GameTest
         Assert.Equal(3, W.Enemies.Count);
         Assert.Equal(100, GameScene.PlayerHealth.CurrentHealth);
         Assert.True(W.Revived);
+        Assert.Equal(1, SettingsManager.CurrentCycle);
         Assert.Equal(1, PlayerPrefs.GetInt("TOTAL_REVIVES"));
         Die();
         Assert.False(GameScene.Manager.ResultScreen.ReviveButton.activeSelf);

@@ -213,9 +213,20 @@ namespace UnityEngine
             var touches = new Touch[screenPositions?.Length ?? 0];
             for (int i = 0; i < touches.Length; i++)
             {
-                touches[i] = new Touch { position = screenPositions[i] };
+                touches[i] = new Touch { fingerId = i, position = screenPositions[i] };
             }
             Input.touches = touches;
+        }
+
+        // Touches with their own finger ids, as after an earlier finger lifted.
+        public static void SetFingers(params Touch[] touches)
+        {
+            Input.touches = touches;
+        }
+
+        public static void SetMouse(Vector2 position)
+        {
+            Input.mousePosition = position;
         }
 
         public static void PointerDown(GameObject target, Vector2 pos, int pointerId = 0)

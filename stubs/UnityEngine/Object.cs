@@ -173,7 +173,8 @@ namespace UnityEngine
             set { isEnabled = value; }
         }
 
-        public bool isActiveAndEnabled => isEnabled && owner != null && !destroyed && owner.activeInHierarchy;
+        // As in Unity, a script's flag turns true with its OnEnable, so it is still false during Awake.
+        public bool isActiveAndEnabled => isEnabled && owner != null && !destroyed && owner.activeInHierarchy && !(this is MonoBehaviour mb && !mb.onEnableSent);
     }
 
     public class MonoBehaviour : Behaviour

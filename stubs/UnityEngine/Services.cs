@@ -90,6 +90,7 @@ namespace UnityEngine
 
     public struct Touch
     {
+        public int fingerId { get; set; }
         public Vector2 position { get; set; }
     }
 
@@ -101,6 +102,7 @@ namespace UnityEngine
         internal static Touch[] touches = new Touch[0];
 
         public static int touchCount => touches.Length;
+        public static Vector3 mousePosition { get; internal set; }
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -132,6 +134,7 @@ namespace UnityEngine
             heldLastFrame.Clear();
             down.Clear();
             touches = new Touch[0];
+            mousePosition = Vector3.zero;
         }
     }
 
