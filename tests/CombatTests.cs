@@ -182,6 +182,18 @@ public class CombatTests : GameTest
         // The blood was playing when the blade went: it plays again.
         Head.GetAHit(1, false);
         Assert.True(Head.SpriteBlood.GetComponent<SpriteRenderer>().enabled);
+        // The player's health setting fills a new scene's player from the start.
+        AdsTests.Set(SettingType.PlayerHealth, 80);
+        try
+        {
+            Host.LoadScene(GameScene.GameSceneName);
+            Host.Frame();
+            Assert.Equal(80, Health.CurrentHealth);
+        }
+        finally
+        {
+            AdsTests.Set(SettingType.PlayerHealth, 100);
+        }
     }
 
     [Fact]

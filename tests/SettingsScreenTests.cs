@@ -56,6 +56,12 @@ public class SettingsScreenTests : GameTest
         Assert.Equal(0, Time.timeScale);
         Run("click LayoutCloseButton");
         Assert.InRange(Time.timeScale, 0.2f, 0.99f);
+        // A panel active before its Start hides there and lets time run again.
+        var panel = UnityEngine.Object.Instantiate(Commands.Find("LayoutPanel"));
+        panel.SetActive(true);
+        Host.Frame();
+        Assert.False(panel.activeSelf);
+        Assert.InRange(Time.timeScale, 0.2f, 1);
 
         PlayerPrefs.Save();
         GameScene.Start();
