@@ -39,11 +39,8 @@ public class SwordHealth : MonoBehaviour
 	void Start()
 	{
 		manipulator = GetComponent<BaseSwordManipulator>();
-		// The player's maximum comes from its setting before the first fill, as Update keeps it.
-		if (IsPlayer)
-		{
-			MaxHealth = SettingsManager.GetFloatValue(SettingType.PlayerHealth);
-		}
+		// Update reads the player's maximum from its setting, so the first fill uses it too.
+		Update();
 		ResetHealth();
 		Head.HeadControllerHit += HeadHit;
 	}
