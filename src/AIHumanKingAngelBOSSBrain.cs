@@ -473,8 +473,8 @@ public class AIHumanKingAngelBOSSBrain : AIBrain
 
     private ArrowController CreateWingArrow()
     {
-        var spell = Instantiate(ArrowPrefab, ArrowSpawnPoint.position, ArrowSpawnPoint.rotation);
-        var controller = spell.GetComponent<ArrowController>();
+        var arrow = Instantiate(ArrowPrefab, ArrowSpawnPoint.position, ArrowSpawnPoint.rotation);
+        var controller = arrow.GetComponent<ArrowController>();
 
         // The arrow's damage scales with the cycle, but its speed and lifetime do not.
         controller.GetComponent<BladeController>().Damage = ParameterUpdatedWithCycleNumber(Manager.GetSettingValue(KingAngelSettingType.E_H_KINGA_WingsDamage));

@@ -26,7 +26,7 @@ public class AIMMoveAroundPlayer : AIMovement
         float direction = side != 0 ? (side > 0 ? 1 : -1) : (Random.Range(0f, 1f) >= 0.5f ? 1 : -1);
         // The force is perpendicular to the direction to the player, pushing sideways around them
         // rather than toward or away.
-        Vector3 rotattionTwoFive = Quaternion.Euler(0f, 0f, direction * 90) * norm;;
-        handle.AddForce(rotattionTwoFive * value);
+        Vector3 sideways = Quaternion.Euler(0f, 0f, direction * 90) * norm;
+        handle.AddForce(sideways * value);
     }
 }

@@ -36,9 +36,9 @@ public class EnemiesMarkers : MonoBehaviour
 
         // Clamping lets the marker sit up to size pixels past each edge. A point behind the camera
         // projects mirrored, so it is not clamped correctly.
-        Vector2 normal = new Vector2(Mathf.Clamp(screenPos.x, - screenWidth / 2 - size, screenWidth / 2 + size), Mathf.Clamp(screenPos.y, - screenHeight / 2 - size, screenHeight / 2 + size));
+        Vector2 clamped = new Vector2(Mathf.Clamp(screenPos.x, - screenWidth / 2 - size, screenWidth / 2 + size), Mathf.Clamp(screenPos.y, - screenHeight / 2 - size, screenHeight / 2 + size));
 
-        selfTransform.anchoredPosition = normal;
+        selfTransform.anchoredPosition = clamped;
     }
     #endregion
 }

@@ -16,8 +16,8 @@ public class ExplosionController : MonoBehaviour
                 var dir = rg.transform.position - transform.position;
                 // The falloff is linear: 1 at the centre, 0 at the edge and beyond, e.g. size 4 at
                 // distance 1 gives 0.75 of the force.
-                var goodForce = Mathf.Max(0, 1 - dir.magnitude / size);
-                rg.AddForce(dir.normalized * force * goodForce, ForceMode2D.Impulse);
+                var falloff = Mathf.Max(0, 1 - dir.magnitude / size);
+                rg.AddForce(dir.normalized * force * falloff, ForceMode2D.Impulse);
             }
         }
     }

@@ -11,7 +11,7 @@ public class RotatorScreen: MonoBehaviour, IPointerUpHandler
     public Action Callback;
     public Rigidbody2D Blade;
     public float Multiplier = 0.5f;
-    private Vector2 previousData;
+    private Vector2 dragStart;
     private float originalRotation;
         
     public void OnPointerUp(PointerEventData eventData)
@@ -28,7 +28,7 @@ public class RotatorScreen: MonoBehaviour, IPointerUpHandler
         {
             // Starting point for the drag; zero means none yet, so Update takes the first touch as
             // the start.
-            previousData = Input.GetTouch(0).position;
+            dragStart = Input.GetTouch(0).position;
         }
 
         originalRotation = Blade.rotation;
@@ -48,12 +48,12 @@ public class RotatorScreen: MonoBehaviour, IPointerUpHandler
             return;
         }
         var newPoint = Input.GetTouch(0).position;
-        if (previousData.Equals(Vector2.zero))
+        if (dragStart.Equals(Vector2.zero))
         {
-            previousData = newPoint;
+            dragStart = newPoint;
             return;
         }
-        var rotateDirection = newPoint - previousData;
+        var rotateDirection = newPoint - dragStart;
         float directionMultiplayer = 0;
 
         // Dragging right turns the blade one way and left the other; only the sign of x is used.

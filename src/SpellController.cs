@@ -36,10 +36,10 @@ public class SpellController : MonoBehaviour
         // A head hit plays the happy emotion and then falls through to the explosion below.
         if (collider.gameObject.CompareTag("PlayerHead"))
         {
-            var enemyHead = collider.gameObject.GetComponent<HeadController>();
-            if (enemyHead != null)
+            var playerHead = collider.gameObject.GetComponent<HeadController>();
+            if (playerHead != null)
             {
-                enemyHead.GetAHit(spellDamage, true);
+                playerHead.GetAHit(spellDamage, true);
             }
 
             if (shooterEmotion != null)
@@ -50,22 +50,22 @@ public class SpellController : MonoBehaviour
 
         if (collider.gameObject.CompareTag("PlayerBlade"))
         {
-            var enemyStun = collider.gameObject.GetComponentInParent<StunController>();
-            if (enemyStun != null)
+            var playerStun = collider.gameObject.GetComponentInParent<StunController>();
+            if (playerStun != null)
             {
                 // The first blade hit only stuns; a blade that is already stunned passes the
                 // damage to a head found under the blade's object.
-                if (enemyStun.IsStunned)
+                if (playerStun.IsStunned)
                 {
-                    var enemyHead = collider.gameObject.GetComponentInChildren<HeadController>();
-                    if (enemyHead != null)
+                    var playerHead = collider.gameObject.GetComponentInChildren<HeadController>();
+                    if (playerHead != null)
                     {
-                        enemyHead.GetAHit(spellDamage, true);
+                        playerHead.GetAHit(spellDamage, true);
                     }
                 }
                 else
                 {
-                    enemyStun.Stun(spellStunDuration);
+                    playerStun.Stun(spellStunDuration);
                 }
             }
 

@@ -61,11 +61,11 @@ public class StabBladeController : MonoBehaviour
             collider.gameObject.CompareTag("HardThing"))
         {
             // Only colliders with a HeadController under them take damage, combo and knockback.
-            HeadController skeliton = collider.gameObject.GetComponentInChildren<HeadController>();
+            HeadController head = collider.gameObject.GetComponentInChildren<HeadController>();
 
-            if (skeliton != null)
+            if (head != null)
             {
-                skeliton.GetAHit(GetBladeDamage(collider.transform.position), false);
+                head.GetAHit(GetBladeDamage(collider.transform.position), false);
                 if (Combo)
                 {
                     Combo.AddCombo();
