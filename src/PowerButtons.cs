@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,7 +14,7 @@ public class PowerButtons : MonoBehaviour
     public GameObject StabBlade;
     public GameObject RotatorObject;
     public GameObject PrepareEffectObject;
-    private Tween res;
+    private Tween prepareTimer;
     
     public void Stab()
     {
@@ -31,7 +30,7 @@ public class PowerButtons : MonoBehaviour
         
         // Ends the stab wind-up; it runs from the rotator release or the timer, so it clears the
         // callback and kills the timer to avoid running twice.
-        Action result = () =>
+        Action finishPrepare = () =>
         {
             PrepareEffectObject.SetActive(false);
             SlowMoManager.StopSlowMotion(false);
@@ -39,10 +38,10 @@ public class PowerButtons : MonoBehaviour
             RotatorObject.SetActive(false);
             swordBlade.GetComponent<PolygonCollider2D>().enabled = true;
             Stab();
-            if (res != null)
+            if (prepareTimer != null)
             {
-                res.Kill(false);
-                res = null;
+                prepareTimer.Kill(false);
+                prepareTimer = null;
             }
         };
 
@@ -67,12 +66,12 @@ public class PowerButtons : MonoBehaviour
             }, 1f, prepareDuration).SetUpdate(true);
         SlowMoManager.StartSlowMotion(prepareDuration, false);
         RotatorObject.SetActive(true);
-        RotatorObject.GetComponent<RotatorScreen>().Callback = result;
+        RotatorObject.GetComponent<RotatorScreen>().Callback = finishPrepare;
         
         // If the player never releases, the stab fires anyway after the wind-up duration.
-        res = DOVirtual.DelayedCall(prepareDuration, () =>
+        prepareTimer = DOVirtual.DelayedCall(prepareDuration, () =>
         {
-            result();
+            finishPrepare();
         }).SetUpdate(true);
     }
 
@@ -82,8 +81,7 @@ public class PowerButtons : MonoBehaviour
             return;
         Transform closestTarget = null;
         var closestDistance = float.MaxValue;
-        List<BaseSwordManipulator> enemies = wavesManager.Enemies;
-        foreach (var enemy in enemies)
+        foreach (var enemy in wavesManager.Enemies)
         {
             if (enemy != null && enemy.Handle != null)
             {
