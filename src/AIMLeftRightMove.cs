@@ -10,7 +10,6 @@ public class AIMLeftRightMove : AIMovement
             Debug.Log("AI ERROR! No Setting for Move provided");
             return;
         }
-        var bladeHinge = blade.GetComponent<HingeJoint2D>();
         var bladeSpring = blade.GetComponent<SpringJoint2D>();
         bladeSpring.enabled = true;
         // Any non-null additional array, even an empty one, selects left; only null selects right.

@@ -205,7 +205,7 @@ public class AIHumanCrossbowBrain : AIBrain
         arrow.shooterEmotion = Emotions;
         
         // Not normalized, so a farther player gets a stronger shot.
-        var force = (Vector2) (Player.transform.position - Handle.transform.position);
+        var force = Player.transform.position - Handle.transform.position;
         arrow.Fire(force * EnemySettingsManager.GetSettingValue(162)/*AIShotForce*/);
     }
     

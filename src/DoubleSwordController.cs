@@ -52,8 +52,7 @@ public class DoubleSwordController : MonoBehaviour
 
     private void RotateSword(Rigidbody2D blade)
     {
-        var dragging = DoubleJoystickController.IsDragging;
-        if (dragging)
+        if (DoubleJoystickController.IsDragging)
         {
             var dif = rg.transform.position - DirectionTarget.position;
             Vector3 norm = Vector3.Normalize(dif);
@@ -96,8 +95,7 @@ public class DoubleSwordController : MonoBehaviour
 
     private void DragSwordWithJoypad(Rigidbody2D handle)
     {
-        var dragging = NewJoystickController.IsDragging;
-        if (dragging)
+        if (NewJoystickController.IsDragging)
         {
         
             // This is a squared distance, compared against RangeSquare directly.

@@ -23,8 +23,7 @@ public class RigibodyLimiter : MonoBehaviour
             // 10.
             if (body.velocity.sqrMagnitude > linerVelLimit)
             {
-                Vector2 normalized = body.velocity.normalized * Mathf.Sqrt(linerVelLimit);
-                body.velocity = normalized;
+                body.velocity = body.velocity.normalized * Mathf.Sqrt(linerVelLimit);
             }
         }
         if (angularVelLimit > 0)

@@ -96,8 +96,7 @@ public class SwordController : MonoBehaviour
 	
 	private void DragSwordWithJoypad(Rigidbody2D handle)
 	{
-		bool dragging = DoubleJoystickController.IsDragging;
-		if (dragging)
+		if (DoubleJoystickController.IsDragging)
 		{
 			// Fades the target marker in while dragging and out after release, at a rate of 5 per
 			// second.
