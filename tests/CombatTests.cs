@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J14-J16, J19, J20: hits, combo, health and death, slow motion, stun.
+// Hits, combo, health and death, slow motion, stun.
 public class CombatTests : GameTest
 {
     static ComboController Combo => GameScene.Combo;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J10-J13: the joypad, stab, throw and the other sticks.
+// The joypad, stab, throw and the other sticks.
 public class PlayerControlsTests : GameTest
 {
     static Rigidbody2D Handle => GameScene.Player.Handle;

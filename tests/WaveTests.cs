@@ -82,7 +82,7 @@ public class WaveTests : GameTest
             drawn.UnionWith(W.Enemies.Select(e => e.name));
             ClearWave();
         }
-        // The last entry of InfiniteEnemiesPrefabs (issue 6).
+        // The last entry of InfiniteEnemiesPrefabs is drawn too.
         Assert.Contains("Mage(Clone)", drawn);
         Die();
         Assert.True(Results.activeSelf);
