@@ -732,8 +732,8 @@ public static class GameScene
         var box = prefab.AddComponent<BoxCollider2D>();
         box.size = new Vector2(0.1f, 0.8f);
         prefab.AddComponent<ArrowController>();
-        var damage = prefab.AddComponent<BladeController>();
-        damage.Sparks = Make("ArrowSparks", prefab.transform).AddComponent<ParticleSystem>();
+        var blade = prefab.AddComponent<BladeController>();
+        blade.Sparks = Make("ArrowSparks", prefab.transform).AddComponent<ParticleSystem>();
         prefab.AddComponent<BottomDestroyer>().AliveTime = 5;
         return prefab;
     }

@@ -15,8 +15,8 @@ public class AdsTests : GameTest
 
     internal static void Set(SettingType type, float value)
     {
-        var values = typeof(SettingsManager).GetField("values", BindingFlags.NonPublic | BindingFlags.Static);
-        ((Dictionary<SettingType, float>)values.GetValue(null))[type] = value;
+        var valuesField = typeof(SettingsManager).GetField("values", BindingFlags.NonPublic | BindingFlags.Static);
+        ((Dictionary<SettingType, float>)valuesField.GetValue(null))[type] = value;
     }
 
     static int Logged(string message) => Crashlytics.Logged.Count(m => m == message);

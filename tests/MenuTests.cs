@@ -39,11 +39,11 @@ public class MenuTests : GameTest
     public void TutorialStopsTimeUntilBegin()
     {
         Run("click StartButton", "wait 0.5");
-        var enemy = GameScene.Waves.Enemies[0].Handle.transform;
-        var place = enemy.position;
+        var enemyHandle = GameScene.Waves.Enemies[0].Handle.transform;
+        var place = enemyHandle.position;
         Run("wait 0.5");
         Assert.Equal(0, Time.timeScale);
-        Assert.Equal(place, enemy.position);
+        Assert.Equal(place, enemyHandle.position);
         Assert.Equal("TUTORIAL", GameScene.Manager.GetCurrentWindow());
         Run("click TutorialNextButton");
         Assert.False(Commands.Find("TutorialPage1").activeSelf);
@@ -51,7 +51,7 @@ public class MenuTests : GameTest
         Assert.NotNull(Last("TUTORIAL_SCREEN_SHOWN"));
         Run("click TutorialBeginButton", "wait 0.5");
         Assert.Equal(1, Time.timeScale);
-        Assert.NotEqual(place, enemy.position);
+        Assert.NotEqual(place, enemyHandle.position);
         Assert.Equal("GAMESCR", GameScene.Manager.GetCurrentWindow());
         Assert.NotNull(Last("TUTORIAL_SCREEN_PRESSED"));
     }

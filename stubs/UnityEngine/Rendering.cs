@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public Material material
         {
-            get { return material_ ?? (material_ = new Material((Shader)null)); }
+            get { return material_ ?? (material_ = new Material(null)); }
             set { material_ = value; }
         }
     }
